@@ -1,0 +1,6 @@
+namespace GARMEREX.RSSFeedReader
+{
+    public partial class App 
+    {
+    }
+}

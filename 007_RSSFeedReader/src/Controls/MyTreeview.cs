@@ -1,0 +1,198 @@
+using System;
+using System.Windows;
+using System.Windows.Input;
+using System.Windows.Controls;
+using System.Windows.Media;
+using RSSFeedReader.ViewModels;
+using GalaSoft.MvvmLight.Messaging;
+using RSSFeedReader.Resources;
+using RSSFeedReader.Services;
+
+namespace RSSFeedReader.Controls
+{
+    /// <summary>
+    /// TreeView that starts a drag of the selected ChannelViewModel and publishes drops through the
+    /// MVVM Light messenger.
+    /// </summary>
+    public class MyTreeView : TreeView
+    {
+        #region Members
+
+        Point _startPoint;
+        bool _IsDragging = false;
+
+        #endregion
+
+        #region Contructor
+
+        public MyTreeView()
+            : base()
+        {
+            Initialise();
+        }
+        #endregion
+
+        #region Methods
+
+        private void Initialise()
+        {
+            this.PreviewMouseLeftButtonDown += OnPreviewMouseLeftButtonDown;
+            this.MouseMove += OnMouseMove;
+
+            this.DragOver += new DragEventHandler(OnDragOver);
+            this.Drop += new DragEventHandler(OnDrop);
+            this.PreviewMouseLeftButtonUp += new MouseButtonEventHandler(MyTreeView_PreviewMouseLeftButtonUp);
+        }
+
+        void MyTreeView_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            // Clearing the flag on mouse-up lets the next press start a new drag.
+            _IsDragging = false;
+        }
+
+        private void OnDragOver(object sender, DragEventArgs e)
+        {
+            if (e.Data.GetDataPresent("tree"))
+            {
+                e.Effects = DragDropEffects.Move;
+            }
+            else
+            {
+                e.Effects = DragDropEffects.None;
+            }
+        }
+
+        private void OnPreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            // Recorded relative to the window (null), so OnMouseMove must measure in the same
+            // space.
+            _startPoint = e.GetPosition(null);
+        }
+
+        private void OnMouseMove(object sender, MouseEventArgs e)
+        {
+            if (e.LeftButton == MouseButtonState.Pressed && !_IsDragging)
+            {
+                Point position = e.GetPosition(null);
+                if ((Math.Abs(position.X - _startPoint.X) > SystemParameters.MinimumHorizontalDragDistance ||
+                    Math.Abs(position.Y - _startPoint.Y) > SystemParameters.MinimumVerticalDragDistance) &&
+                    GetItemAtLocation(_startPoint) is ChannelViewModel)
+                {
+                    StartDrag(e);
+                }
+            }
+        }
+
+        private void StartDrag(MouseEventArgs e)
+        {
+            _IsDragging = true;
+
+            ChannelViewModel channelViewModel = SelectedItem as ChannelViewModel;
+            try
+            {
+                if (channelViewModel == null)
+                {
+                    e.Handled = true;
+                    return;
+                }
+
+                DataObject dataObject = null;
+                dataObject = new DataObject("tree", channelViewModel);
+
+                if (dataObject == null)
+                    return;
+
+                DragDropEffects ddE = DragDropEffects.Move;
+
+                if (e.RightButton == MouseButtonState.Pressed)
+                {
+                    ddE = DragDropEffects.All;
+                }
+                // DoDragDrop blocks until the drop finishes; OnDrop resets _IsDragging.
+                DragDropEffects de = DragDrop.DoDragDrop(this, dataObject, ddE);
+            }
+            catch (Exception ex)
+            {
+                ILoggerService logger = Application.Current as ILoggerService;
+                logger.LogMessage(Strings.LogTypeInformation, ex.Message);
+                _IsDragging = false;
+            }
+        }
+
+        private void OnDrop(object sender, DragEventArgs e)
+        {
+            try
+            {
+                // Drags from outside with no "tree" data make GetData return null, and the GetType
+                // call throws; the catch below logs it.
+                if (e.Data.GetData("tree").GetType() == typeof(ChannelViewModel))
+                {
+                    ChannelViewModel dataSourceItemViewModel = (ChannelViewModel)e.Data.GetData("tree");
+
+                    object target = GetItemAtLocation(e.GetPosition(this));
+                    if (target != null)
+                    {
+                        // Sent with MainViewModel's token; only receivers registered under that
+                        // token get it.
+                        Messenger.Default.Send<MyTreeViewDragEventArgs>(new MyTreeViewDragEventArgs(dataSourceItemViewModel, target), MainViewModel.ChannelDragDropCompleted);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                ILoggerService logger = Application.Current as ILoggerService;
+                logger.LogMessage(Strings.LogTypeInformation, ex.Message);
+            }
+            finally
+            {
+                _IsDragging = false;
+            }
+        }
+
+        private object GetItemAtLocation(Point point)
+        {
+            object item = null;
+
+            HitTestResult result = VisualTreeHelper.HitTest(this, point);
+            if (result == null)
+            {
+                return null;
+            }
+            else
+            {
+                if (result.VisualHit is FrameworkElement)
+                {
+                    // The hit element's DataContext is returned whatever its type, so background
+                    // hits yield the hosting view model.
+                    object obj = (result.VisualHit as FrameworkElement).DataContext;
+                    if (obj is ChannelViewModel)
+                    {
+                        item = (ChannelViewModel)obj;
+                    }
+                    else
+                    {
+                        item = obj;
+                    }
+                }
+            }
+            return item;
+        }
+
+        private static T FindAnchestor<T>(DependencyObject current)
+            where T : DependencyObject
+        {
+            do
+            {
+                if (current is T)
+                {
+                    return (T)current;
+                }
+                current = VisualTreeHelper.GetParent(current);
+            }
+            while (current != null);
+            return null;
+        }
+
+        #endregion
+    }
+}
