@@ -38,8 +38,9 @@ namespace RSSFeedReader.Plugins
         public async void Connect()
         {
             // Email and password are URL-encoded so characters like '&' or '+' do not split or
-            // alter the query string.
-            var uri = string.Format("https://www.google.com/accounts/ClientLogin?service=reader&Email={0}&Passwd={1}",
+            // alter the query string. READER_CLIENTLOGIN_URL, when set, points the sign-in at another server.
+            var address = Environment.GetEnvironmentVariable("READER_CLIENTLOGIN_URL") ?? "https://www.google.com/accounts/ClientLogin";
+            var uri = string.Format("{0}?service=reader&Email={1}&Passwd={2}", address,
                 HttpUtility.UrlEncode(this.Email), HttpUtility.UrlEncode(this.Password));
 
             var request = new WebClient();
