@@ -98,10 +98,10 @@ namespace RSSFeedReader.Data.Utilities
                 else
                 {
                     //We have a folder
-                    parentChannel = ChannelDataSource.Instance.AddNewFolder(outline.Attribute("title").Value);
+                    var folder = ChannelDataSource.Instance.AddNewFolder(outline.Attribute("title").Value, parentChannel);
                      
                     //Recursive call
-                    ImportFeed(outline, parentChannel);
+                    ImportFeed(outline, folder);
                 }
             }
         }

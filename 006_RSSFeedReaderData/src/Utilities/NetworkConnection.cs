@@ -57,7 +57,8 @@ namespace RSSFeedReader.Data.Utilities
             try
             {
                 // Any lookup failure counts as offline. The returned entry is unused.
-                Dns.GetHostEntry("www.google.com");
+                // RSSFEEDREADER_NETWORK_HOST, when set, names the host to look up instead.
+                Dns.GetHostEntry(Environment.GetEnvironmentVariable("RSSFEEDREADER_NETWORK_HOST") ?? "www.google.com");
                 e.Result = true;
             }
             catch (Exception)
