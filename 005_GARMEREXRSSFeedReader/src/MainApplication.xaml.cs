@@ -33,7 +33,7 @@ namespace GARMEREX.RSSFeedReader
             _handleFeeds.Load();
             // Given the same title that StartReloadChannelFeedItems uses for its placeholder item,
             // so this pairs with those placeholders in the loaded channels.
-            _handleFeeds.CleanFeedItems(Resources.ReloadingFeeds);
+            _handleFeeds.CleanFeedItems(Properties.Resources.ReloadingFeeds);
 
             // Handlers are attached before the reload below starts any download.
             _handleFeeds.DownLoadFeedCompleted +=
@@ -105,7 +105,7 @@ namespace GARMEREX.RSSFeedReader
             }
             else
             {
-                string error = string.Format(Resources.AddChannelError, e.Error.Message);
+                string error = string.Format(Properties.Resources.AddChannelError, e.Error.Message);
                 // Any inner exception message is added after a blank line.
                 if (e.Error.InnerException != null)
                     error += "\n\n" + e.Error.InnerException.Message;
@@ -131,7 +131,7 @@ namespace GARMEREX.RSSFeedReader
             else
             {
                 // The message names the channel address instead of the outer exception text.
-                string error = string.Format(Resources.ReloadItemFeedsError, e.ChannelUri);
+                string error = string.Format(Properties.Resources.ReloadItemFeedsError, e.ChannelUri);
                 if (e.Error.InnerException != null)
                     error += "\n\n" + e.Error.InnerException.Message;
 
@@ -170,7 +170,7 @@ namespace GARMEREX.RSSFeedReader
             if (Uri.TryCreate((mi.Tag as ChannelFeed).ChannelLink.ToString(), UriKind.Absolute, out website)
                 && (website.Scheme == Uri.UriSchemeHttp || website.Scheme == Uri.UriSchemeHttps))
             {
-                Process.Start(website.AbsoluteUri);
+                Process.Start(new ProcessStartInfo(website.AbsoluteUri) { UseShellExecute = true });
             }
         }
 
@@ -188,7 +188,7 @@ namespace GARMEREX.RSSFeedReader
         {            
             // The placeholder goes at index 0 so it shows first while the download runs. ItemFeeds
             // must be non-null.
-            channelToreload.ItemFeeds.Insert(0, new ItemFeed(Resources.ReloadingFeeds, null, null));
+            channelToreload.ItemFeeds.Insert(0, new ItemFeed(Properties.Resources.ReloadingFeeds, null, null));
             _handleFeeds.DownLoadChannelItemFeeds(channelToreload);
         }
 
@@ -200,7 +200,7 @@ namespace GARMEREX.RSSFeedReader
             MenuItem mi = sender as MenuItem;
             ChannelFeed channelFeedSelected = GetChannelFeedSelected(mi.Tag as ChannelFeed);
 
-            if (System.Windows.Forms.MessageBox.Show(string.Format(string.Format(Resources.ConfirmDelete, channelFeedSelected.ChannelTitle)),
+            if (System.Windows.Forms.MessageBox.Show(string.Format(string.Format(Properties.Resources.ConfirmDelete, channelFeedSelected.ChannelTitle)),
                                     Title, System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Question) == System.Windows.Forms.DialogResult.Yes)
             {
                 // Removes the channel from the model collection, which is what gets saved on
@@ -220,7 +220,7 @@ namespace GARMEREX.RSSFeedReader
             AddFeedControl.Owner = this;
             AddFeedControl.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             AddFeedControl.Icon = Icon;
-            AddFeedControl.Title = Resources.AddRSSFeedTitle;
+            AddFeedControl.Title = Properties.Resources.AddRSSFeedTitle;
 
             if (AddFeedControl.ShowDialog() == true)                
             {
@@ -236,8 +236,8 @@ namespace GARMEREX.RSSFeedReader
         private void DoImportSettingsCommand(object sender, ExecutedRoutedEventArgs e)
         {
             System.Windows.Forms.OpenFileDialog importDialog = new System.Windows.Forms.OpenFileDialog();
-            importDialog.Filter = Resources.XmlFiles + "|" + Resources.XmlExtension;
-            importDialog.Title = Resources.ImportSettingsDialogTitle;
+            importDialog.Filter = Properties.Resources.XmlFiles + "|" + Properties.Resources.XmlExtension;
+            importDialog.Title = Properties.Resources.ImportSettingsDialogTitle;
             if ((importDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK))
             {
                 try
@@ -258,7 +258,7 @@ namespace GARMEREX.RSSFeedReader
                 }
                 catch (ImportExportException ex)
                 {
-                    string error = string.Format(Resources.ImportSettingsError, ex.Message);
+                    string error = string.Format(Properties.Resources.ImportSettingsError, ex.Message);
                     if (ex.InnerException != null)
                         error += "\n\n" + ex.InnerException.Message;
 
@@ -273,9 +273,9 @@ namespace GARMEREX.RSSFeedReader
         private void DoExportSettingsCommand(object sender, ExecutedRoutedEventArgs e)
         {
             System.Windows.Forms.SaveFileDialog exportDialog = new System.Windows.Forms.SaveFileDialog();
-            exportDialog.Filter = Resources.XmlFiles + "|" + Resources.XmlExtension;
-            exportDialog.Title = Resources.ExportSettingsDialogTitle;
-            exportDialog.FileName = Resources.ExportSettingsDefaultFileName;
+            exportDialog.Filter = Properties.Resources.XmlFiles + "|" + Properties.Resources.XmlExtension;
+            exportDialog.Title = Properties.Resources.ExportSettingsDialogTitle;
+            exportDialog.FileName = Properties.Resources.ExportSettingsDefaultFileName;
             if ((exportDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK))
             {
                 try
@@ -284,12 +284,12 @@ namespace GARMEREX.RSSFeedReader
                     // nothing.
                     if (ImportExportSettings.Export(exportDialog.FileName, _handleFeeds))
                     {
-                        System.Windows.Forms.MessageBox.Show(Resources.ExportSettingsSuccessful, Title, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
+                        System.Windows.Forms.MessageBox.Show(Properties.Resources.ExportSettingsSuccessful, Title, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
                     }
                 }
                 catch (ImportExportException ex)
                 {
-                   string error = string.Format(Resources.ExportSettingsError, ex.Message);
+                   string error = string.Format(Properties.Resources.ExportSettingsError, ex.Message);
                     if (ex.InnerException != null)
                         error += "\n\n" + ex.InnerException.Message;
 
@@ -313,7 +313,7 @@ namespace GARMEREX.RSSFeedReader
         /// </summary>
         private void DoDeleteAllChannelFeeds(object sender, ExecutedRoutedEventArgs e)
         {
-            if (System.Windows.Forms.MessageBox.Show(Resources.ConfirmDeleteAllChannelFeeds, 
+            if (System.Windows.Forms.MessageBox.Show(Properties.Resources.ConfirmDeleteAllChannelFeeds, 
                     Title, System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Question) == System.Windows.Forms.DialogResult.Yes)
             {                
                 _handleFeeds.Channels.Clear();
