@@ -98,7 +98,7 @@ namespace RSSFeedReader.ViewModels {
         }
         private void DoOpenInBrowserCommand() 
         {
-            Process.Start(CurrentChannel.SelectedPost.Link);
+            Process.Start(new ProcessStartInfo(CurrentChannel.SelectedPost.Link) { UseShellExecute = true });
         }
         /// <summary>
         /// Gets the command to sync channel.
