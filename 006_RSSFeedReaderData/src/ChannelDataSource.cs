@@ -131,6 +131,9 @@ namespace RSSFeedReader.Data.Models
                 return;
             lock (_channels)
             {
+                // Within one list the channel takes the target's place, so moving down lands after it.
+                var after = moveTo != null && SiblingsOf(channel) == SiblingsOf(moveTo)
+                    && SiblingsOf(channel).IndexOf(channel) < SiblingsOf(moveTo).IndexOf(moveTo);
                 Detach(channel);
                 if (moveTo == null)
                 {
@@ -141,7 +144,7 @@ namespace RSSFeedReader.Data.Models
                 {
                     var list = SiblingsOf(moveTo);
                     channel.ParentID = moveTo.ParentID;
-                    list.Insert(list.IndexOf(moveTo), channel);
+                    list.Insert(list.IndexOf(moveTo) + (after ? 1 : 0), channel);
                 }
             }
             Save();

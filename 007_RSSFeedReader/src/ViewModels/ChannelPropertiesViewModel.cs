@@ -82,7 +82,7 @@ namespace RSSFeedReader.ViewModels
                         if (Uri.TryCreate(Link, UriKind.Absolute, out homePage)
                             && (homePage.Scheme == Uri.UriSchemeHttp || homePage.Scheme == Uri.UriSchemeHttps))
                         {
-                            Process.Start(homePage.AbsoluteUri);
+                            Process.Start(new ProcessStartInfo(homePage.AbsoluteUri) { UseShellExecute = true });
                         }
                     }
                     

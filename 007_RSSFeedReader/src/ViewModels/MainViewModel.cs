@@ -759,7 +759,7 @@ namespace RSSFeedReader.ViewModels
                         if (Uri.TryCreate(CurrentChannel.SelectedPost.Link, UriKind.Absolute, out link) &&
                             (link.Scheme == Uri.UriSchemeHttp || link.Scheme == Uri.UriSchemeHttps))
                         {
-                            Process.Start(link.AbsoluteUri);
+                            Process.Start(new ProcessStartInfo(link.AbsoluteUri) { UseShellExecute = true });
                         }
                     }));
             }
@@ -1029,7 +1029,7 @@ namespace RSSFeedReader.ViewModels
                 return _viewErrorLogCommand ?? (_viewErrorLogCommand = new RelayCommand(
                     () =>
                     {
-                        Process.Start(MainViewModel.LogFile);
+                        Process.Start(new ProcessStartInfo(MainViewModel.LogFile) { UseShellExecute = true });
                     }));
             }
         }

@@ -116,7 +116,7 @@ namespace RSSFeedReader.ViewModels
 
                     // The can-execute check keeps the root and null out, but the execute body
                     // still assumes _currentChannel and its Parent are set.
-                    if (_currentChannel.ChannelType == ChannelType.Channel)
+                    if (_currentChannel.ChannelType == ChannelType.Feed)
                     {
                         message = Strings.DeleteFeedConfirmation;
                     }
@@ -175,7 +175,7 @@ namespace RSSFeedReader.ViewModels
         {
             foreach (Channel channel in ChannelDataSource.Instance.Channels)
             {
-                if (channel.ChannelType == ChannelType.Channel)
+                if (channel.ChannelType == ChannelType.Feed)
                 {
                     // Top-level feeds sit directly under the root, so they are removed from it by
                     // id; a missing id passes null to Remove, which then does nothing.
@@ -198,7 +198,7 @@ namespace RSSFeedReader.ViewModels
             ChannelDataSource.Instance.ChannelMoved += OnChannelMoved;
             // The root has no backing entry in the data source, so its ChannelID is whatever a new
             // Channel holds and it is never sent to RemoveChannel.
-            _rootChannelViewModel = ChannelViewModel.CreateNew(new Channel { Title = "Feeds", ChannelType = ChannelType.ChannelFolder });
+            _rootChannelViewModel = ChannelViewModel.CreateNew(new Channel { Title = "Feeds", ChannelType = ChannelType.Folder });
             _rootChannelViewModel.PropertyChanged += OnChannelViewModelPropertyChanged;
             _channels.Add(_rootChannelViewModel);
 
@@ -234,7 +234,7 @@ namespace RSSFeedReader.ViewModels
             List<ChannelViewModel> _channelsList = new List<ChannelViewModel>();
             foreach (var item in channelViewModel.Children)
             {
-                if (item.ChannelType == ChannelType.Channel)
+                if (item.ChannelType == ChannelType.Feed)
                 {
                     _channelsList.Add(item);
                     continue;
@@ -274,11 +274,11 @@ namespace RSSFeedReader.ViewModels
             string isSelected = "IsSelected";
             ChannelViewModel channelViewModel = sender as ChannelViewModel;
 
-            if (e.PropertyName == isSelected)
+            if (e.PropertyName == isSelected && channelViewModel.IsSelected)
             {
                 // Writes the field directly, so no CurrentChannel change notification is raised.
-                // Deselection also reports IsSelected, so the last node to change selection state
-                // wins.
+                // Only the node that becomes selected is taken; the tree deselects the old one
+                // after selecting the new one.
                 this._currentChannel = channelViewModel;
             }
         }

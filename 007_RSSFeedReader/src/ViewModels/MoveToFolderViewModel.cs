@@ -44,6 +44,7 @@ namespace RSSFeedReader.ViewModels
                     // Nothing selected means OK does nothing, and no close is requested.
                     if (CurrentChannel == null) return;
                     ChannelDataSource.Instance.MoveToFolder(_channelViewModelToMove.ChannelID, CurrentChannel.ChannelID);
+                    OnRequestClose();
                 }));
             }
         } 
