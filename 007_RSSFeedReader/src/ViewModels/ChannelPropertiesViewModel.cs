@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using System.Diagnostics;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using RSSFeedReader.Resources;
 
 namespace RSSFeedReader.ViewModels

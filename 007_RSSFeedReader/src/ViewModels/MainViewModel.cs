@@ -11,7 +11,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 
 using RSSFeedReader.Controls;
@@ -822,9 +822,9 @@ namespace RSSFeedReader.ViewModels
                     {
                         string fileName = String.Empty;
 
-                        // The filter is built as "description|pattern", the format the Windows
+                        // The filter is built as "description|*extension", the format the Windows
                         // Forms file dialogs expect.
-                        var result = DisplayMessage.OpenFileDialog(Strings.MainView_ImportFeedsDialogTitle, String.Concat(Strings.OpmlFiles, "|", Strings.OpmlExtension), ref fileName);
+                        var result = DisplayMessage.OpenFileDialog(Strings.MainView_ImportFeedsDialogTitle, String.Concat(Strings.OpmlFiles, "|*", Strings.OpmlExtension), ref fileName);
 
                         if (result == System.Windows.Forms.DialogResult.OK)
                         {
@@ -871,7 +871,7 @@ namespace RSSFeedReader.ViewModels
                     {
                         string fileName = String.Empty;
 
-                        var result = DisplayMessage.SaveFileDialog(Strings.MainView_ExportFeedsDialogTitle, String.Concat(Strings.OpmlFiles, "|", Strings.OpmlExtension), ref fileName);
+                        var result = DisplayMessage.SaveFileDialog(Strings.MainView_ExportFeedsDialogTitle, String.Concat(Strings.OpmlFiles, "|*", Strings.OpmlExtension), ref fileName);
 
                         if (result == System.Windows.Forms.DialogResult.OK)
                         {

@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Forms;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using RSSFeedReader.Resources;
 using RSSFeedReader.Controls;
@@ -118,11 +118,11 @@ namespace RSSFeedReader.ViewModels
                     // still assumes _currentChannel and its Parent are set.
                     if (_currentChannel.ChannelType == ChannelType.Feed)
                     {
-                        message = Strings.DeleteFeedConfirmation;
+                        message = String.Format(Strings.DeleteFeedConfirmation, _currentChannel.Title);
                     }
                     else
                     {
-                        message = Strings.DeleteFolderConfirmation;
+                        message = String.Format(Strings.DeleteFolderConfirmation, _currentChannel.Title);
                     }
 
                     DialogResult result = DisplayMessage.ShowMessage(message, Strings.ApplicationName, MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation);

@@ -1,5 +1,5 @@
 using System;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using RSSFeedReader.Resources;
 
 namespace RSSFeedReader.ViewModels
