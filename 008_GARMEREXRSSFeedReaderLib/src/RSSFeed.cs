@@ -82,7 +82,7 @@ namespace GARMEREX.RSSFeedReaderLib
 		public void DownLoadFeed(Uri channelUri)
 		{
 			var worker = new BackgroundWorker();
-			worker.DoWork += (s, e) => e.Result = ReadChannel(channelUri.AbsoluteUri);
+			worker.DoWork += (s, e) => e.Result = ReadChannel((channelUri ?? throw new UriFormatException()).OriginalString);
 			worker.RunWorkerCompleted += (s, e) =>
 			{
 				if (e.Error == null)

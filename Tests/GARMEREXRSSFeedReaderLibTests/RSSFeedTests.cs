@@ -55,6 +55,11 @@ namespace GARMEREX.RSSFeedReaderLib.Tests
             Assert.AreEqual("http://example.org/garmerex/two", channel.ItemFeeds[1].Link);
             Assert.IsTrue(feed.IsChannelFeedInCollection(url));
             Assert.IsFalse(feed.IsChannelFeedInCollection(_server.BaseUrl + "other"));
+
+            // An address that Uri would normalise (a trailing slash) is found as the user typed it.
+            var root = _server.Serve("", "Root").TrimEnd('/');
+            DownLoad(feed, root);
+            Assert.IsTrue(feed.IsChannelFeedInCollection(root));
         }
 
         [TestMethod]
@@ -121,6 +126,7 @@ namespace GARMEREX.RSSFeedReaderLib.Tests
             Assert.IsNotNull(e.Error.InnerException);
             Assert.IsNull(e.Channels);
             Assert.AreEqual(0, feed.Channels.Count);
+            Assert.IsInstanceOfType(DownLoad(feed, "not an address").Error, typeof(UriFormatException));
         }
     }
 }
