@@ -84,6 +84,9 @@ namespace RSSFeedReader.Data.Models
                     (parent == null ? _channels : parent.Children).Add(channel);
                 Save();
                 OnChannelAdded(new ChannelAddedEventArgs(channel, url));
+                // The trees add every new feed at the top level; this moves it into its folder there.
+                if (parent != null && ChannelMovedToFolder != null)
+                    ChannelMovedToFolder(this, new ChannelMovedToFolderEventArgs(channel, parent));
             };
             worker.RunWorkerAsync();
         }
@@ -106,11 +109,16 @@ namespace RSSFeedReader.Data.Models
             return folder;
         }
 
-        /// <summary>Moves a channel into a folder; Guid.Empty moves it to the root.</summary>
+        /// <summary>
+        /// Moves a channel into a folder; Guid.Empty moves it to the root. A folder is not moved into
+        /// itself or its subfolders, nor a top-level channel to the root.
+        /// </summary>
         public void MoveToFolder(Guid channelId, Guid folderId)
         {
             var channel = FindChannelById(channelId);
             var folder = folderId == Guid.Empty ? null : FindChannelById(folderId);
+            if (IsInside(folder, channel) || (folder == null && channel.ParentID == Guid.Empty))
+                return;
             lock (_channels)
             {
                 Detach(channel);
@@ -122,18 +130,26 @@ namespace RSSFeedReader.Data.Models
                 ChannelMovedToFolder(this, new ChannelMovedToFolderEventArgs(channel, folder));
         }
 
-        /// <summary>Moves a channel to the place of another; Guid.Empty moves it to the end of the root.</summary>
+        /// <summary>
+        /// Moves a channel to the place of another, where the trees put it; Guid.Empty moves it to the
+        /// end of the root. A folder is not moved into its own subtree, nor a top-level channel to the root.
+        /// </summary>
         public void MoveChannel(Guid channelId, Guid moveToId)
         {
             var channel = FindChannelById(channelId);
             var moveTo = moveToId == Guid.Empty ? null : FindChannelById(moveToId);
-            if (channel == null || channel.Equals(moveTo))
+            if (channel == null || IsInside(moveTo, channel) || (moveTo == null && channel.ParentID == Guid.Empty))
                 return;
             lock (_channels)
             {
-                // Within one list the channel takes the target's place, so moving down lands after it.
-                var after = moveTo != null && SiblingsOf(channel) == SiblingsOf(moveTo)
-                    && SiblingsOf(channel).IndexOf(channel) < SiblingsOf(moveTo).IndexOf(moveTo);
+                // A last target gets the channel after it and a first one before it. Otherwise, within
+                // one list the channel takes the target's place, so moving down lands after it; between
+                // lists it lands before the target from folder to folder, else after it.
+                var list = moveTo == null ? null : SiblingsOf(moveTo);
+                var after = list != null && (list == SiblingsOf(channel)
+                    ? list.IndexOf(channel) < list.IndexOf(moveTo)
+                    : moveTo.Equals(list.Last()) || (!moveTo.Equals(list.First())
+                        && (channel.ParentID == Guid.Empty || moveTo.ParentID == Guid.Empty)));
                 Detach(channel);
                 if (moveTo == null)
                 {
@@ -142,7 +158,6 @@ namespace RSSFeedReader.Data.Models
                 }
                 else
                 {
-                    var list = SiblingsOf(moveTo);
                     channel.ParentID = moveTo.ParentID;
                     list.Insert(list.IndexOf(moveTo) + (after ? 1 : 0), channel);
                 }
@@ -238,6 +253,12 @@ namespace RSSFeedReader.Data.Models
                 foreach (var child in All(channel.Children))
                     yield return child;
             }
+        }
+
+        /// <summary>Whether the channel is the folder itself or lies in its subtree.</summary>
+        private static bool IsInside(Channel channel, Channel folder)
+        {
+            return folder.Equals(channel) || All(folder.Children).Contains(channel);
         }
 
         private List<Channel> SiblingsOf(Channel channel)

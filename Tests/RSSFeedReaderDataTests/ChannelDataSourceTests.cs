@@ -107,7 +107,7 @@ namespace RSSFeedReader.Data.Tests
             Assert.AreEqual(folder.ChannelID, first.ParentID);
 
             Source.MoveChannel(second.ChannelID, first.ChannelID);
-            CollectionAssert.AreEqual(new[] { second, first }, folder.Children);
+            CollectionAssert.AreEqual(new[] { first, second }, folder.Children);
             Assert.AreEqual(folder.ChannelID, second.ParentID);
 
             Source.MoveChannel(first.ChannelID, Guid.Empty);
@@ -115,6 +115,37 @@ namespace RSSFeedReader.Data.Tests
             Assert.AreEqual(Guid.Empty, first.ParentID);
             Assert.AreEqual(2, Saved().Count);
             Assert.AreEqual(second.ChannelID, Saved()[0].Children.Single().ChannelID);
+
+            // A feed dragged from a folder onto a middle top-level target lands after it, as the tree puts it.
+            var last = Add(_server.Serve("three", "Three")).NewChannel;
+            Source.MoveChannel(second.ChannelID, first.ChannelID);
+            CollectionAssert.AreEqual(new[] { folder, first, second, last }, Source.Channels);
+        }
+
+        [TestMethod]
+        public void MovesThatWouldLoseAFolderOrChangeNothingAreRefused()
+        {
+            var folder = Source.AddNewFolder("Folder");
+            var sub = Source.AddNewFolder("Sub", folder);
+            EventHandler<ChannelMovedEventArgs> moved = (s, e) => Assert.Fail("moved");
+            EventHandler<ChannelMovedToFolderEventArgs> movedToFolder = (s, e) => Assert.Fail("moved to folder");
+            Source.ChannelMoved += moved;
+            Source.ChannelMovedToFolder += movedToFolder;
+            try
+            {
+                Source.MoveToFolder(folder.ChannelID, sub.ChannelID);
+                Source.MoveToFolder(folder.ChannelID, folder.ChannelID);
+                Source.MoveChannel(folder.ChannelID, sub.ChannelID);
+                Source.MoveToFolder(folder.ChannelID, Guid.Empty);
+                Source.MoveChannel(folder.ChannelID, Guid.Empty);
+            }
+            finally
+            {
+                Source.ChannelMoved -= moved;
+                Source.ChannelMovedToFolder -= movedToFolder;
+            }
+            Assert.AreEqual(folder, Source.Channels.Single());
+            Assert.AreEqual(sub, folder.Children.Single());
         }
 
         [TestMethod]
@@ -145,6 +176,7 @@ namespace RSSFeedReader.Data.Tests
             Add(_server.Serve("top", "Top"));
             Add(_server.Serve("nested", "Nested"), inner);
             Add(_server.Serve("after", "After"), folder);
+            Source.AddNewFolder("Empty");
             var file = Path.Combine(_dataFolder, "export.opml");
             ImportExport.Export(file);
             Source.RemoveAllChannels();
@@ -161,6 +193,7 @@ namespace RSSFeedReader.Data.Tests
             var innerImported = folderImported.Children.Single(c => c.ChannelType == ChannelType.Folder);
             Assert.AreEqual("After", folderImported.Children.Single(c => c.ChannelType == ChannelType.Feed).Title);
             Assert.AreEqual("Nested", innerImported.Children.Single().Title);
+            Assert.AreEqual(0, Source.Channels.Single(c => c.Title == "Empty").Children.Count);
         }
 
         [TestMethod]

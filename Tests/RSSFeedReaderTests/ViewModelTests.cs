@@ -110,6 +110,8 @@ namespace RSSFeedReader.Tests
             var a = Add("a").NewChannel;
             var b = Add("b").NewChannel;
             var c = Add("c").NewChannel;
+            // A closed Move to folder picker stays subscribed and holds no feeds; it must not stop the move.
+            new MoveToFolderViewModel(ChannelViewModel.CreateNew(a));
             var root = new ManageFeedsViewModel().Channels.Single();
 
             // A drop on a channel moves the dragged one to it, as MainViewModel does for the tree.
@@ -120,6 +122,24 @@ namespace RSSFeedReader.Tests
             Source.MoveChannel(a.ChannelID, b.ChannelID);
             CollectionAssert.AreEqual(new[] { "A", "B", "C" }, root.Children.Select(x => x.Title).ToList());
             CollectionAssert.AreEqual(new[] { a, b, c }, Source.Channels);
+        }
+
+        [TestMethod]
+        public void ImportedFeedsAppearOnceInsideTheirFolders()
+        {
+            var root = new ManageFeedsViewModel().Channels.Single();
+            var file = Path.Combine(_dataFolder, "import.opml");
+            File.WriteAllText(file, "<opml><body><outline title=\"Reading\"><outline xmlUrl=\"" + _server.Serve("inner", "Inner") + "\"/></outline></body></opml>");
+            var done = new ManualResetEventSlim();
+            EventHandler<ChannelMovedToFolderEventArgs> handler = (s, e) => done.Set();
+            Source.ChannelMovedToFolder += handler;
+            RSSFeedReader.Data.Utilities.ImportExport.Import(file);
+            Assert.IsTrue(done.Wait(10000));
+            Source.ChannelMovedToFolder -= handler;
+
+            var folder = root.Children.Single();
+            Assert.AreEqual("Reading", folder.Title);
+            Assert.AreEqual("Inner", folder.Children.Single().Title);
         }
 
         [TestMethod]

@@ -41,11 +41,11 @@ namespace RSSFeedReader.Data.Utilities
                     //We are only interested in the outline elements under the body element
                     outlines = xml.Elements("outline").ToList();
 
-                    // A top-level outline with no child elements is taken as a feed; one without
-                    // an xmlUrl attribute throws and stops the rest of the import.
+                    // A top-level outline with an xmlUrl attribute is taken as a feed; any other
+                    // outline, even one with no children, is a folder.
                     foreach (XElement outline in outlines)
                     {
-                        if (!outline.HasElements)
+                        if (outline.Attribute("xmlUrl") != null)
                         {
                             // Feeds added before a failure stay added; the import does not undo
                             // them.
@@ -89,10 +89,9 @@ namespace RSSFeedReader.Data.Utilities
             foreach (XElement outline in feed.Elements("outline").ToList())
             {
                 //Drill down to get all outline feeds
-                if (!outline.HasElements)
+                if (outline.Attribute("xmlUrl") != null)
                 {
-                    // A child without an xmlUrl attribute throws, and the whole import fails
-                    // through the caller's catch.
+                    // A child with an xmlUrl attribute is a feed; one without is a folder, empty or not.
                     ChannelDataSource.Instance.AddChannel(outline.Attribute("xmlUrl").Value, parentChannel);
                 }
                 else
@@ -166,7 +165,7 @@ namespace RSSFeedReader.Data.Utilities
             if (channel.ChannelType == RSSFeedReader.Data.Models.ChannelType.Feed)
             {
                 // Only feeds get type, xmlUrl and htmlUrl; Import tells feeds from folders by
-                // child elements, not by this attribute.
+                // the xmlUrl attribute.
                 outline.Add(new XAttribute("type", "rss"));
                 outline.Add(new XAttribute("xmlUrl", channel.Url));
                 outline.Add(new XAttribute("htmlUrl", channel.Link));
@@ -179,7 +178,7 @@ namespace RSSFeedReader.Data.Utilities
                 feed.Add(outline);
 
                 // A folder with no children is still written as an empty outline, which Import
-                // would then read as a feed with no xmlUrl.
+                // reads back as an empty folder.
                 foreach (Channel c in channel.Children)
                 {
                     ExportChildFeeds(c, outline);

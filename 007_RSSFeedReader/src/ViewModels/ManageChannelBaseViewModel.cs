@@ -366,6 +366,7 @@ namespace RSSFeedReader.ViewModels
             //Find the ChannelViewModel of the channel to move and the ChannelViewModel of 
             //its parent.
             channelToMoveViewModel = Common.FindChannelViewModelById(e.ChannelToMove.ChannelID, _channels.ToList());
+            if (channelToMoveViewModel == null) return;
             channelParentOfChannelToMove = channelToMoveViewModel.Parent == null
                 ? null
                 : Common.FindChannelViewModelById(channelToMoveViewModel.Parent.ChannelID, _channels.ToList());

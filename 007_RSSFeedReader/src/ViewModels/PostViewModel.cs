@@ -24,8 +24,6 @@ namespace RSSFeedReader.ViewModels
 
         public string PublishedDate { get { return _post.PublishedDate; } }
 
-        public bool IsRead { get { return _post.IsRead; } }
-
         public bool IsSelected
         {
             get { return _isSelected; }
@@ -33,10 +31,7 @@ namespace RSSFeedReader.ViewModels
             {
                 if (_isSelected == value) return;
                 _isSelected = value;
-                if (value)
-                    _post.IsRead = true;
                 RaisePropertyChanged("IsSelected");
-                RaisePropertyChanged("IsRead");
             }
         }
     }
