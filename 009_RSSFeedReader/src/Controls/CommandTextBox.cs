@@ -25,6 +25,8 @@ namespace RSSFeedReader.Controls
             {
                 GetBindingExpression(TextProperty)?.UpdateSource();
                 Command.Execute(null);
+                // Handled, so the dialog's default button does not run the command again.
+                e.Handled = true;
             }
         }
     }

@@ -156,7 +156,7 @@ namespace RSSFeedReader.ViewModels {
             string filePath = string.Empty;
             DialogResult result = 
                 _mainView.OpenFileDialog(Strings.MainView_ImportFeedsDialogTitle, 
-                    Strings.XmlFiles + "|" + Strings.XmlExtension, out filePath);
+                    Strings.XmlFiles + "|*" + Strings.XmlExtension, out filePath);
             if (result == DialogResult.OK) {
                 try {
                     ImportExport.Import(filePath);
@@ -199,7 +199,7 @@ namespace RSSFeedReader.ViewModels {
             string filePath = string.Empty;
             DialogResult result =
                 _mainView.SaveFileDialog(Strings.MainView_ExportFeedsDialogTitle,
-                    Strings.XmlFiles + "|" + Strings.XmlExtension, out filePath);
+                    Strings.XmlFiles + "|*" + Strings.XmlExtension, out filePath);
             
             if (result == DialogResult.OK) {
                 try {

@@ -16,6 +16,13 @@ namespace RSSFeedReader.Views {
         {
             InitializeComponent();
             _feedUrlTextBox.Focus();
+            // A feed address on the clipboard is pasted when the dialog is activated.
+            Activated += (s, e) =>
+            {
+                var viewModel = DataContext as RSSFeedReader.ViewModels.AddNewFeedViewModel;
+                if (viewModel != null && viewModel.AutoPasteUrlCommand.CanExecute(null))
+                    viewModel.AutoPasteUrlCommand.Execute(null);
+            };
         }
     }
 }
