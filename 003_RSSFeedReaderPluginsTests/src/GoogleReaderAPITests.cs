@@ -9,13 +9,13 @@ namespace RSSFeedReader.Plugins.Tests
         public void Init()
         {
             // Runs before every test method, so each feed query happens on a signed-in session.
-            _grAPI.Connect();
+            _grAPI.Connect().Wait();
         }
 
         [TestMethod]
         public void ListAllFeeds()
         {
-            Assert.AreNotEqual(string.Empty, _grAPI.GetFeedsList());
+            Assert.AreNotEqual(string.Empty, _grAPI.GetFeedsList().Result);
         }
 
         /// <summary>

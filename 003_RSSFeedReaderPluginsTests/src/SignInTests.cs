@@ -1,5 +1,4 @@
 using System;
-using System.Threading;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using Stubs;
 
@@ -45,50 +44,17 @@ namespace RSSFeedReader.Plugins.Tests
             Assert.IsNull(api.Auth);
         }
 
-        /// <summary>Runs the async void Connect and waits for it, answering what it threw.</summary>
+        /// <summary>Awaits Connect, answering what it threw.</summary>
         private static Exception ConnectAndWait(GoogleReaderAPI api)
         {
-            var context = new WaitingContext();
-            var previous = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(context);
             try
             {
-                api.Connect();
+                Assert.IsTrue(api.Connect().Wait(TimeSpan.FromSeconds(10)));
+                return null;
             }
-            finally
+            catch (AggregateException e)
             {
-                SynchronizationContext.SetSynchronizationContext(previous);
-            }
-            Assert.IsTrue(context.Done.Wait(TimeSpan.FromSeconds(10)));
-            return context.Error;
-        }
-
-        private sealed class WaitingContext : SynchronizationContext
-        {
-            public readonly ManualResetEventSlim Done = new ManualResetEventSlim();
-            public Exception Error;
-
-            public override void OperationCompleted()
-            {
-                Done.Set();
-            }
-
-            public override void Post(SendOrPostCallback d, object state)
-            {
-                var previous = Current;
-                SetSynchronizationContext(this);
-                try
-                {
-                    d(state);
-                }
-                catch (Exception e)
-                {
-                    Error = e;
-                }
-                finally
-                {
-                    SetSynchronizationContext(previous);
-                }
+                return e.InnerException;
             }
         }
     }

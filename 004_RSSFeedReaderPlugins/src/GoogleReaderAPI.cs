@@ -35,7 +35,7 @@ namespace RSSFeedReader.Plugins
         /// <summary>
         /// Connect to Google Reader service.
         /// </summary>
-        public async void Connect()
+        public async Task Connect()
         {
             // Email and password are URL-encoded so characters like '&' or '+' do not split or
             // alter the query string. READER_CLIENTLOGIN_URL, when set, points the sign-in at another server.
@@ -43,7 +43,7 @@ namespace RSSFeedReader.Plugins
             var uri = string.Format("{0}?service=reader&Email={1}&Passwd={2}", address,
                 HttpUtility.UrlEncode(this.Email), HttpUtility.UrlEncode(this.Password));
 
-            var request = new WebClient();
+            using var request = new WebClient();
             var response = await request.DownloadStringTaskAsync(uri);
 
             string[] tokens = response.Split('\n');
