@@ -123,10 +123,11 @@ namespace GARMEREX.RSSFeedReader
                     Feeds.ItemsSource = _handleFeeds.Channels;
                 }
 
-                // The index lookup requires e.Channel to still be in the tree. The whole item list
-                // is replaced, not merged.
+                // A channel deleted while its download was pending is no longer in the tree and
+                // is skipped. The whole item list is replaced, not merged.
                 int index = Feeds.Items.IndexOf(e.Channel);
-                (Feeds.Items[index] as ChannelFeed).ItemFeeds = e.ItemFeeds;
+                if (index >= 0)
+                    (Feeds.Items[index] as ChannelFeed).ItemFeeds = e.ItemFeeds;
             }
             else
             {
