@@ -87,12 +87,15 @@ namespace RSSFeedReader.Data.Interop
                         c = new Channel(Guid.NewGuid(),feed.Name, null, feed.Url, null, feed.Url);                        
                     }
                     
-                    // At the root channel is null, so a root feed is not added to any parent and
-                    // is kept only in c.
+                    // At the root channel is null, so a root feed goes straight into the result.
                     if (channel != null)
                     {
                         channel.Children.Add(c);
                         c.ParentID = channel.ChannelID;
+                    }
+                    else
+                    {
+                        channels.Add(c);
                     }
                 }
                 catch (Exception ex)
@@ -112,15 +115,10 @@ namespace RSSFeedReader.Data.Interop
             if (parentChannel == null)
             {   
                 //We need to ensure we are adding the correct channel.
+                // Root-level feeds were added as they were read.
                 if (channel != null)
                 {
                     channels.Add(channel);
-                }
-                else if(c != null)
-                {
-                    // At the root only the last feed read is kept in c, so only one root-level
-                    // feed is added, not all of them.
-                    channels.Add(c);
                 }
             }               
            

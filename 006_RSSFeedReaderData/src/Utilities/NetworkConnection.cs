@@ -12,11 +12,13 @@ namespace RSSFeedReader.Data.Utilities
         /// Kept in a field so the timer is not garbage-collected, which would stop the checks.
         /// </summary>
         private readonly Timer _timer;
+        /// <summary>1 while a lookup runs; a tick then starts none, so results arrive in order.</summary>
+        private int _checking;
 
         internal NetworkConnection()
         {
-            // Checks once at once, then every 30 milliseconds. Each tick starts its own worker, so
-            // lookups can overlap and finish out of order.
+            // Checks once at once, then every 30 milliseconds. A tick starts a worker only when no
+            // lookup is running, so lookups never overlap.
             _timer = new Timer(e =>
                                    {
                                        VerifyNetworkAvailabilityAsync();
@@ -45,6 +47,8 @@ namespace RSSFeedReader.Data.Utilities
 
         private void VerifyNetworkAvailabilityAsync()
         {
+            if (Interlocked.CompareExchange(ref _checking, 1, 0) != 0)
+                return;
             var worker = new BackgroundWorker();
             worker.DoWork += VerifyNetworkAvailabilityDoWork;
             worker.RunWorkerCompleted += VerifyNetworkAvailabilityRunWorkerCompleted;
@@ -71,10 +75,12 @@ namespace RSSFeedReader.Data.Utilities
         {
             if(e.Error != null)
             {
+                Interlocked.Exchange(ref _checking, 0);
                 return;
             }
 
             IsAvailable = (bool)e.Result;
+            Interlocked.Exchange(ref _checking, 0);
         }
 
         #region Implementation of INotifyPropertyChanged
