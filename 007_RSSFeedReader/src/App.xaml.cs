@@ -79,13 +79,14 @@ namespace RSSFeedReader
             ShowDialog(new ManageFeedsView(), new ManageFeedsViewModel());
         }
 
-        /// <summary>Shows a dialog over the active window and closes it on the view model's RequestClose.</summary>
+        /// <summary>Shows a dialog over the active window, closes it on the view model's RequestClose and cleans the view model up.</summary>
         private void ShowDialog(Window view, MyViewModelBase viewModel)
         {
             view.DataContext = viewModel;
             view.Owner = Windows.Count > 1 ? GetActiveWindow() : MainWindow;
             viewModel.RequestClose += (s, e) => view.Close();
             view.ShowDialog();
+            viewModel.Cleanup();
         }
 
         private Window GetActiveWindow()

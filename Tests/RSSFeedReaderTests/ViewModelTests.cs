@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using RSSFeedReader.Data.Models;
@@ -140,6 +141,24 @@ namespace RSSFeedReader.Tests
             var folder = root.Children.Single();
             Assert.AreEqual("Reading", folder.Title);
             Assert.AreEqual("Inner", folder.Children.Single().Title);
+        }
+
+        [TestMethod]
+        public void MainWindowSelectsAFeedWithNoPostsAndOffersPostCommandsOnlyForASelectedPost()
+        {
+            // The constructor needs the running application, which cannot load here; the property and commands do not.
+            var main = (MainViewModel)RuntimeHelpers.GetUninitializedObject(typeof(MainViewModel));
+            Assert.IsFalse(main.OpenInBrowserCommand.CanExecute(null));
+            Assert.IsFalse(main.CopyLinkCommand.CanExecute(null));
+
+            main.CurrentChannel = ChannelViewModel.CreateNew(WaitForAdd(() => Source.AddChannel(_server.Serve("quiet", "Quiet"))).NewChannel);
+            Assert.IsNull(main.CurrentChannel.SelectedPost);
+            Assert.IsFalse(main.OpenInBrowserCommand.CanExecute(null));
+
+            main.CurrentChannel = ChannelViewModel.CreateNew(Add("busy").NewChannel);
+            Assert.AreEqual("Post of busy", main.CurrentChannel.SelectedPost.Title);
+            Assert.IsTrue(main.OpenInBrowserCommand.CanExecute(null));
+            Assert.IsTrue(main.CopyLinkCommand.CanExecute(null));
         }
 
         [TestMethod]

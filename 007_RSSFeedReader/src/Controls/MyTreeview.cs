@@ -64,16 +64,16 @@ namespace RSSFeedReader.Controls
 
         private void OnPreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            // Recorded relative to the window (null), so OnMouseMove must measure in the same
-            // space.
-            _startPoint = e.GetPosition(null);
+            // Recorded relative to this tree, the space GetItemAtLocation hit-tests in, so
+            // OnMouseMove must measure in the same space.
+            _startPoint = e.GetPosition(this);
         }
 
         private void OnMouseMove(object sender, MouseEventArgs e)
         {
             if (e.LeftButton == MouseButtonState.Pressed && !_IsDragging)
             {
-                Point position = e.GetPosition(null);
+                Point position = e.GetPosition(this);
                 if ((Math.Abs(position.X - _startPoint.X) > SystemParameters.MinimumHorizontalDragDistance ||
                     Math.Abs(position.Y - _startPoint.Y) > SystemParameters.MinimumVerticalDragDistance) &&
                     GetItemAtLocation(_startPoint) is ChannelViewModel)

@@ -97,8 +97,9 @@ namespace RSSFeedReader.ViewModels
                 return _copyLinkCommand ?? (_copyLinkCommand = new RelayCommand(
                     () =>
                     {
-                        // Clipboard.SetText throws on a null Link.
-                        Clipboard.SetText(Link);
+                        // Clipboard.SetText throws on a null Link, so none copies nothing.
+                        if (Link != null)
+                            Clipboard.SetText(Link);
                     }
                     ));
             }

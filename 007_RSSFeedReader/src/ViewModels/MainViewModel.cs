@@ -292,6 +292,10 @@ namespace RSSFeedReader.ViewModels
                 return;
             }
 
+            // A channel removed while it synced is no longer in the tree.
+            if (channelViewModelSynched == null)
+                return;
+
             // The selected link is remembered before the list is rebuilt, because clearing Posts
             // discards the old PostViewModel instances.
             if (channelViewModelSynched.SelectedPost != null)
@@ -324,10 +328,10 @@ namespace RSSFeedReader.ViewModels
             }
 
             // A channel that is not on screen loses its selection. The current channel gets its
-            // first post selected.
+            // first post selected, if it has one.
             if (!channelViewModelSynched.Equals(CurrentChannel))
                 channelViewModelSynched.SelectedPost = null;
-            else
+            else if (channelViewModelSynched.Posts.Count > 0)
                 channelViewModelSynched.Posts[0].IsSelected = true;
         }
 
@@ -657,8 +661,8 @@ namespace RSSFeedReader.ViewModels
                 if (_currentChannel != null)
                 {
                     // A feed with no selection gets its first post selected whenever it becomes
-                    // current. Folders are left alone.
-                    if (_currentChannel.SelectedPost == null && _currentChannel.ChannelType == ChannelType.Feed)
+                    // current. Folders and feeds with no posts are left alone.
+                    if (_currentChannel.SelectedPost == null && _currentChannel.ChannelType == ChannelType.Feed && _currentChannel.Posts.Count > 0)
                     {
                         _currentChannel.Posts[0].IsSelected = true;
                     }
@@ -761,6 +765,10 @@ namespace RSSFeedReader.ViewModels
                         {
                             Process.Start(new ProcessStartInfo(link.AbsoluteUri) { UseShellExecute = true });
                         }
+                    },
+                    () =>
+                    {
+                        return CurrentChannel != null && CurrentChannel.SelectedPost != null;
                     }));
             }
         }
@@ -998,6 +1006,10 @@ namespace RSSFeedReader.ViewModels
                     () =>
                     {
                         Clipboard.SetText(CurrentChannel.SelectedPost.Link);
+                    },
+                    () =>
+                    {
+                        return CurrentChannel != null && CurrentChannel.SelectedPost != null && CurrentChannel.SelectedPost.Link != null;
                     }));
             }
         }

@@ -114,8 +114,8 @@ namespace RSSFeedReader.ViewModels
                 {
                     string message;
 
-                    // The can-execute check keeps the root and null out, but the execute body
-                    // still assumes _currentChannel and its Parent are set.
+                    // The can-execute check keeps the root and null out. A node with no Parent
+                    // sits in Channels beside the root.
                     if (_currentChannel.ChannelType == ChannelType.Feed)
                     {
                         message = String.Format(Strings.DeleteFeedConfirmation, _currentChannel.Title);
@@ -131,7 +131,10 @@ namespace RSSFeedReader.ViewModels
                         // The data source is updated before the tree node is removed, so a
                         // throwing removal leaves the tree unchanged.
                         ChannelDataSource.Instance.RemoveChannel(_currentChannel.ChannelID);
-                        _currentChannel.Parent.Children.Remove(_currentChannel);
+                        if (_currentChannel.Parent != null)
+                            _currentChannel.Parent.Children.Remove(_currentChannel);
+                        else
+                            _channels.Remove(_currentChannel);
                     }
                 }, () => _currentChannel != _rootChannelViewModel && _currentChannel != null
                 ));
@@ -215,6 +218,18 @@ namespace RSSFeedReader.ViewModels
             }
             // Expanded so the top-level entries are visible when the view opens.
             _rootChannelViewModel.IsExpanded = true;
+        }
+
+        /// <summary>
+        /// Called when the view closes, so the data source no longer holds this instance.
+        /// </summary>
+        public override void Cleanup()
+        {
+            ChannelDataSource.Instance.ChannelFolderAdded -= OnChannelFolderAdded;
+            ChannelDataSource.Instance.ChannelAdded -= OnChannelAdded;
+            ChannelDataSource.Instance.ChannelMovedToFolder -= OnMoveToFolder;
+            ChannelDataSource.Instance.ChannelMoved -= OnChannelMoved;
+            base.Cleanup();
         }
 
         private void InitializeChannelViewModel(ChannelViewModel channelViewModel)
@@ -326,8 +341,11 @@ namespace RSSFeedReader.ViewModels
             }
             else
             {
-                ChannelViewModel channelParent = Common.FindChannelViewModelById(channelToMoveViewModel.Parent.ChannelID, _channels.ToList());
-                channelParent.Children.Remove(channelToMoveViewModel);
+                ChannelViewModel channelParent = channelToMoveViewModel.Parent == null ? null : Common.FindChannelViewModelById(channelToMoveViewModel.Parent.ChannelID, _channels.ToList());
+                if (channelParent != null)
+                    channelParent.Children.Remove(channelToMoveViewModel);
+                else
+                    Channels.Remove(channelToMoveViewModel);
                 channelToMoveViewModel.Parent = null;
                 Channels.Add(channelToMoveViewModel);
             }
@@ -374,7 +392,10 @@ namespace RSSFeedReader.ViewModels
             //If the IChannel passed in was null, just move the ChannelViewModel to the root.
             if (e.ChannelToMoveTo == null)
             {
-                channelParentOfChannelToMove.Children.Remove(channelToMoveViewModel);
+                if (channelParentOfChannelToMove != null)
+                    channelParentOfChannelToMove.Children.Remove(channelToMoveViewModel);
+                else
+                    _channels.Remove(channelToMoveViewModel);
                 channelToMoveViewModel.Parent = null;
                 _channels.Add(channelToMoveViewModel);
                 return;
