@@ -130,6 +130,53 @@ namespace RSSFeedReader.Mvvm.Tests
         }
 
         [TestMethod]
+        public void SyncOfAChannelRemovedMeanwhileIsDropped()
+        {
+            var url = _server.Serve("dropped", "Dropped", "old");
+            Add(url);
+            var context = new CompletionContext();
+            EventHandler<ChannelLoadedEventArgs> synced = (s, e) => Assert.Fail("synchronised");
+            Source.ChannelSynchronised += synced;
+            SynchronizationContext.SetSynchronizationContext(context);
+            // The server answers only once the lock is released, so the removal comes first.
+            lock (_server.Feeds)
+            {
+                Source.SyncChannel(url);
+                SynchronizationContext.SetSynchronizationContext(null);
+                Source.RemoveChannel(url);
+            }
+
+            Assert.IsTrue(context.Done.Wait(10000));
+            Source.ChannelSynchronised -= synced;
+            Assert.IsNull(context.Error);
+            Assert.IsFalse(Source.ContainsChannel(url));
+        }
+
+        /// <summary>Runs a worker's completion where it is posted and keeps what it threw.</summary>
+        private sealed class CompletionContext : SynchronizationContext
+        {
+            public readonly ManualResetEventSlim Done = new ManualResetEventSlim();
+            public Exception Error;
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                try
+                {
+                    d(state);
+                }
+                catch (Exception e)
+                {
+                    Error = e;
+                }
+            }
+
+            public override void OperationCompleted()
+            {
+                Done.Set();
+            }
+        }
+
+        [TestMethod]
         public void UnreachableOrEmptyFeedReportsFeedLoadException()
         {
             ChannelLoadedEventArgs loaded;

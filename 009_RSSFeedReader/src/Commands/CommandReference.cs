@@ -55,13 +55,23 @@ namespace RSSFeedReader.Commands {
 
             if (oldCommand != null)
             {
-                oldCommand.CanExecuteChanged -= commandReference.CanExecuteChanged;
+                oldCommand.CanExecuteChanged -= commandReference.OnCommandCanExecuteChanged;
             }
 
             if (newCommand != null)
             {
-                newCommand.CanExecuteChanged += commandReference.CanExecuteChanged;
+                newCommand.CanExecuteChanged += commandReference.OnCommandCanExecuteChanged;
             }
+        }
+
+        /// <summary>
+        /// Passes the command's CanExecuteChanged on to whoever subscribes to this object now.
+        /// </summary>
+        private void OnCommandCanExecuteChanged(object sender, EventArgs e)
+        {
+            EventHandler handler = CanExecuteChanged;
+            if (handler != null)
+                handler(this, e);
         }
 
         protected override Freezable CreateInstanceCore()

@@ -441,8 +441,11 @@ namespace RSSFeedReader.Models
             {
                 var channel = e.Result as Channel;
                 // The entry is found again by Url, so the posts land on whichever channel
-                // currently holds that Url.
-                _channels[_channels.IndexOf(FindChannelByUrl(channel.Url))].Posts = channel.Posts;
+                // currently holds that Url. A channel removed while it loaded is dropped.
+                var index = _channels.IndexOf(FindChannelByUrl(channel.Url));
+                if (index < 0)
+                    return;
+                _channels[index].Posts = channel.Posts;
                 
 
                 if (ChannelLoaded != null)
@@ -483,7 +486,11 @@ namespace RSSFeedReader.Models
             else
             {
                 var channel = e.Result as Channel;
-                _channels[_channels.IndexOf(FindChannelByUrl(channel.Url))].Posts = channel.Posts;
+                // A channel removed while it synced is dropped.
+                var index = _channels.IndexOf(FindChannelByUrl(channel.Url));
+                if (index < 0)
+                    return;
+                _channels[index].Posts = channel.Posts;
 
 
                 if (ChannelSynchronised != null)

@@ -92,9 +92,13 @@ namespace RSSFeedReader.ViewModels {
         public ICommand OpenInBrowserCommand {
             get {
                 if (_openInBrowserCommand == null) 
-                    _openInBrowserCommand = new DelegateCommand(DoOpenInBrowserCommand);
+                    _openInBrowserCommand = new DelegateCommand(DoOpenInBrowserCommand, CanDoOpenInBrowserCommand);
                 return _openInBrowserCommand;
             }
+        }
+        private bool CanDoOpenInBrowserCommand()
+        {
+            return CurrentChannel != null && CurrentChannel.SelectedPost != null;
         }
         private void DoOpenInBrowserCommand() 
         {
@@ -235,7 +239,7 @@ namespace RSSFeedReader.ViewModels {
         }
         private bool CanDoDeleteChannelCommand()
         {
-            return HasChannels();
+            return HasChannels() && CurrentChannel != null;
         }
         private void DoDeleteChannelCommand()
         {
@@ -279,7 +283,10 @@ namespace RSSFeedReader.ViewModels {
         private void DoDeleteAllChannelsCommand()
         {
             ChannelDataSource.Instance.RemoveAllChannels();
+            foreach (ChannelViewModel channelViewModel in Channels)
+                channelViewModel.PropertyChanged -= OnChannelViewModelPropertyChanged;
             Channels.Clear();
+            _isFirstChannel = true;
         }
         /// <summary>
         /// Gets the Channels.
@@ -324,7 +331,8 @@ namespace RSSFeedReader.ViewModels {
             _channels.Add(channelViewModel);
             if (_isFirstChannel) {
                 channelViewModel.IsSelected = true;
-                channelViewModel.Posts[0].IsSelected = true;
+                if (channelViewModel.Posts.Count > 0)
+                    channelViewModel.Posts[0].IsSelected = true;
                 _isFirstChannel = false;
             }
         }
@@ -334,11 +342,13 @@ namespace RSSFeedReader.ViewModels {
                 new ObservableCollection<PostViewModel>();
             ChannelViewModel channelViewModelSynched =
                 FindChannelViewModelByUrl(e.NewChannel.Url);
-            if (channelViewModelSynched != null)
-                channelViewModelSynched.Posts.Clear();
+            if (channelViewModelSynched == null)
+                return;
+            channelViewModelSynched.Posts.Clear();
             e.NewPosts.ForEach(post => channelViewModelSynched.Posts.Add(new PostViewModel(post)));
-            channelViewModelSynched.Posts[0].IsSelected = true;
-            CurrentChannel.IsLoading = false;
+            if (channelViewModelSynched.Posts.Count > 0)
+                channelViewModelSynched.Posts[0].IsSelected = true;
+            channelViewModelSynched.IsLoading = false;
         }
         private void OnChannelRemoved(object sender, ChannelRemovedEventArgs e) 
         {
@@ -352,7 +362,8 @@ namespace RSSFeedReader.ViewModels {
             string currentChannelPropertyName = "IsSelected";
             if (e.PropertyName == currentChannelPropertyName) {
                 OnPropertyChanged("CurrentChannel");
-                _mainView.Title = string.Format(Strings.MainView_Title_CurrentChannel, CurrentChannel.Title);
+                if (CurrentChannel != null)
+                    _mainView.Title = string.Format(Strings.MainView_Title_CurrentChannel, CurrentChannel.Title);
             }
         }
         private void OnAddNewFeedRequestClose(object sender, EventArgs e)
