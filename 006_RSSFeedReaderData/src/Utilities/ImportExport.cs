@@ -1,10 +1,11 @@
 namespace RSSFeedReader.Data.Utilities
-{using System.Collections.Generic;
-    using RSSFeedReader.Data.Models;
-    using System.Xml.Linq;
-    using System.Linq;
-    using RSSFeedReader.Resources;
+{
     using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Xml.Linq;
+    using RSSFeedReader.Data.Models;
+    using RSSFeedReader.Resources;
 
     /// <summary>
     /// Utility class to assist with Importing and Exporting Feeds from OPML files
@@ -162,7 +163,7 @@ namespace RSSFeedReader.Data.Utilities
             outline.Add(new XAttribute("title", channel.Title));
 
             //Check we have a feed as all folders aren't added with a type attribute
-            if (channel.ChannelType == RSSFeedReader.Data.Models.ChannelType.Feed)
+            if (channel.ChannelType == ChannelType.Feed)
             {
                 // Only feeds get type, xmlUrl and htmlUrl; Import tells feeds from folders by
                 // the xmlUrl attribute.

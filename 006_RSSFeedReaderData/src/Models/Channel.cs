@@ -1,5 +1,9 @@
-using System.Diagnostics;using System;namespace RSSFeedReader.Data.Models{using System.Collections.Generic;
-   
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+
+namespace RSSFeedReader.Data.Models
+{
     /// <summary>
     /// Our implementation of an RSS Channel
     /// </summary>
@@ -156,7 +160,7 @@ using System.Diagnostics;using System;namespace RSSFeedReader.Data.Models{using 
             }
         }
 
-           /// <summary>
+        /// <summary>
         /// Gets or sets the channel type.
         /// </summary>
         /// <value>
