@@ -19,11 +19,11 @@ namespace RSSFeedReader.Controls
         #region Members
 
         Point _startPoint;
-        bool _IsDragging = false;
+        bool _isDragging = false;
 
         #endregion
 
-        #region Contructor
+        #region Constructor
 
         public MyTreeView()
             : base()
@@ -47,7 +47,7 @@ namespace RSSFeedReader.Controls
         void MyTreeView_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             // Clearing the flag on mouse-up lets the next press start a new drag.
-            _IsDragging = false;
+            _isDragging = false;
         }
 
         private void OnDragOver(object sender, DragEventArgs e)
@@ -71,7 +71,7 @@ namespace RSSFeedReader.Controls
 
         private void OnMouseMove(object sender, MouseEventArgs e)
         {
-            if (e.LeftButton == MouseButtonState.Pressed && !_IsDragging)
+            if (e.LeftButton == MouseButtonState.Pressed && !_isDragging)
             {
                 Point position = e.GetPosition(this);
                 if ((Math.Abs(position.X - _startPoint.X) > SystemParameters.MinimumHorizontalDragDistance ||
@@ -85,7 +85,7 @@ namespace RSSFeedReader.Controls
 
         private void StartDrag(MouseEventArgs e)
         {
-            _IsDragging = true;
+            _isDragging = true;
 
             ChannelViewModel channelViewModel = SelectedItem as ChannelViewModel;
             try
@@ -96,26 +96,22 @@ namespace RSSFeedReader.Controls
                     return;
                 }
 
-                DataObject dataObject = null;
-                dataObject = new DataObject("tree", channelViewModel);
+                DataObject dataObject = new DataObject("tree", channelViewModel);
 
-                if (dataObject == null)
-                    return;
-
-                DragDropEffects ddE = DragDropEffects.Move;
+                DragDropEffects allowedEffects = DragDropEffects.Move;
 
                 if (e.RightButton == MouseButtonState.Pressed)
                 {
-                    ddE = DragDropEffects.All;
+                    allowedEffects = DragDropEffects.All;
                 }
-                // DoDragDrop blocks until the drop finishes; OnDrop resets _IsDragging.
-                DragDropEffects de = DragDrop.DoDragDrop(this, dataObject, ddE);
+                // DoDragDrop blocks until the drop finishes; OnDrop resets _isDragging.
+                DragDrop.DoDragDrop(this, dataObject, allowedEffects);
             }
             catch (Exception ex)
             {
                 ILoggerService logger = Application.Current as ILoggerService;
                 logger.LogMessage(Strings.LogTypeInformation, ex.Message);
-                _IsDragging = false;
+                _isDragging = false;
             }
         }
 
@@ -145,7 +141,7 @@ namespace RSSFeedReader.Controls
             }
             finally
             {
-                _IsDragging = false;
+                _isDragging = false;
             }
         }
 
@@ -164,21 +160,13 @@ namespace RSSFeedReader.Controls
                 {
                     // The hit element's DataContext is returned whatever its type, so background
                     // hits yield the hosting view model.
-                    object obj = (result.VisualHit as FrameworkElement).DataContext;
-                    if (obj is ChannelViewModel)
-                    {
-                        item = (ChannelViewModel)obj;
-                    }
-                    else
-                    {
-                        item = obj;
-                    }
+                    item = (result.VisualHit as FrameworkElement).DataContext;
                 }
             }
             return item;
         }
 
-        private static T FindAnchestor<T>(DependencyObject current)
+        private static T FindAncestor<T>(DependencyObject current)
             where T : DependencyObject
         {
             do

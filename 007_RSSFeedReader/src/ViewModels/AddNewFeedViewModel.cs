@@ -13,7 +13,7 @@ namespace RSSFeedReader.ViewModels
     /// </summary>
     public class AddNewFeedViewModel : MyViewModelBase, IDataErrorInfo
     {
-        #region Commands
+        #region Fields
 
         string _feedUrl;
         string _clipboardText;

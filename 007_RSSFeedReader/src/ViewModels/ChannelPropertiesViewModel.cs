@@ -11,11 +11,11 @@ namespace RSSFeedReader.ViewModels
     /// </summary>
     public class ChannelPropertiesViewModel : MyViewModelBase
     {
-        #region Commands
+        #region Fields
 
         ChannelViewModel _channelViewModel;        
         RelayCommand<string> _okCommand;
-        RelayCommand _goToHomePageCommmand;
+        RelayCommand _goToHomePageCommand;
         RelayCommand _copyLinkCommand;
 
         #endregion
@@ -34,7 +34,7 @@ namespace RSSFeedReader.ViewModels
 
         public ChannelPropertiesViewModel(ChannelViewModel channelViewModel)
         {
-            if (channelViewModel == null) throw new ArgumentNullException("folderViewModel");
+            if (channelViewModel == null) throw new ArgumentNullException("channelViewModel");
 
             _channelViewModel = channelViewModel;
         }
@@ -73,7 +73,7 @@ namespace RSSFeedReader.ViewModels
         {
             get
             {
-                return _goToHomePageCommmand ?? (_goToHomePageCommmand = new RelayCommand(
+                return _goToHomePageCommand ?? (_goToHomePageCommand = new RelayCommand(
                     () =>
                     {
                         Uri homePage;

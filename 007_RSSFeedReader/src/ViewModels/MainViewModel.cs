@@ -107,7 +107,7 @@ namespace RSSFeedReader.ViewModels
 
             foreach (var channel in Channels)
             {
-                viewModel = (FindChannelViewModelById(channel, id)).FirstOrDefault();
+                viewModel = FindChannelViewModelById(channel, id).FirstOrDefault();
 
                 if (viewModel != null)
                     return viewModel;
@@ -420,17 +420,15 @@ namespace RSSFeedReader.ViewModels
 
         private void OnChannelViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            var isSelected = "IsSelected";
-            var title = "Title";
             var viewModel = sender as ChannelViewModel;
 
             // Only a change to true updates CurrentChannel, so deselection alone never clears it.
-            if (e.PropertyName == isSelected && viewModel.IsSelected)
+            if (e.PropertyName == "IsSelected" && viewModel.IsSelected)
             {
                 CurrentChannel = viewModel;
                 Application.Current.MainWindow.Title = String.Format(Strings.MainView_Title_CurrentChannel, CurrentChannel.Title);
             }
-            else if (e.PropertyName == title && CurrentChannel == viewModel)
+            else if (e.PropertyName == "Title" && CurrentChannel == viewModel)
             {
                 Application.Current.MainWindow.Title = String.Format(Strings.MainView_Title_CurrentChannel, CurrentChannel.Title);
             }
@@ -791,7 +789,7 @@ namespace RSSFeedReader.ViewModels
                     {
                         // Sync is only enabled for a selected feed, never a folder, and only while
                         // the network is available.
-                        return (CurrentChannel == null) ? false : (CurrentChannel.ChannelType == ChannelType.Feed ? ChannelDataSource.Instance.IsNetworkAvailable : false);
+                        return CurrentChannel != null && CurrentChannel.ChannelType == ChannelType.Feed && ChannelDataSource.Instance.IsNetworkAvailable;
                     }));
             }
         }
@@ -953,7 +951,7 @@ namespace RSSFeedReader.ViewModels
                     },
                     () =>
                     {
-                        return (HasChannels() && CurrentChannel != null) ? true : false;
+                        return HasChannels() && CurrentChannel != null;
                     }));
             }
         }

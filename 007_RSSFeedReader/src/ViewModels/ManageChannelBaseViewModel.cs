@@ -20,7 +20,7 @@ namespace RSSFeedReader.ViewModels
     /// </summary>
     public abstract class ManageChannelBaseViewModel : MyViewModelBase
     {
-        #region Commands
+        #region Fields
 
         ObservableCollection<ChannelViewModel> _channels;
         ChannelViewModel _rootChannelViewModel;
@@ -246,17 +246,17 @@ namespace RSSFeedReader.ViewModels
         {
             // Feeds are gathered first and removed after the loop, because removing from Children
             // while enumerating it would throw.
-            List<ChannelViewModel> _channelsList = new List<ChannelViewModel>();
+            List<ChannelViewModel> feedsToRemove = new List<ChannelViewModel>();
             foreach (var item in channelViewModel.Children)
             {
                 if (item.ChannelType == ChannelType.Feed)
                 {
-                    _channelsList.Add(item);
+                    feedsToRemove.Add(item);
                     continue;
                 }
                 GetChannelFoldersChildren(item);
             }
-            foreach (var item in _channelsList)
+            foreach (var item in feedsToRemove)
             {
                 channelViewModel.Children.Remove(item);
             }
@@ -286,10 +286,9 @@ namespace RSSFeedReader.ViewModels
 
         private void OnChannelViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            string isSelected = "IsSelected";
             ChannelViewModel channelViewModel = sender as ChannelViewModel;
 
-            if (e.PropertyName == isSelected && channelViewModel.IsSelected)
+            if (e.PropertyName == "IsSelected" && channelViewModel.IsSelected)
             {
                 // Writes the field directly, so no CurrentChannel change notification is raised.
                 // Only the node that becomes selected is taken; the tree deselects the old one
@@ -360,7 +359,7 @@ namespace RSSFeedReader.ViewModels
         {
             if (e.Destination is ChannelViewModel)
             {
-                ChannelDataSource.Instance.MoveChannel(e.Source.ChannelID, ((ChannelViewModel)(e.Destination)).ChannelID);
+                ChannelDataSource.Instance.MoveChannel(e.Source.ChannelID, ((ChannelViewModel)e.Destination).ChannelID);
             }
             else if (e.Destination is MainViewModel ||
                 e.Destination is ManageFeedsViewModel)

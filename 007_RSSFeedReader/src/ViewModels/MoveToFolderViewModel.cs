@@ -9,7 +9,7 @@ namespace RSSFeedReader.ViewModels
     /// </summary>
     public class MoveToFolderViewModel : ManageChannelBaseViewModel
     {
-        #region Commands
+        #region Fields
 
         ChannelViewModel _channelViewModelToMove;
         RelayCommand _okCommand;

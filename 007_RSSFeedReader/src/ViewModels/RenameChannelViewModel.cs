@@ -6,7 +6,7 @@ namespace RSSFeedReader.ViewModels
 {
     public class RenameChannelViewModel : MyViewModelBase
     {
-        #region Commands
+        #region Fields
 
         ChannelViewModel _channelViewModel;
         RelayCommand<string> _okCommand;
