@@ -5,7 +5,6 @@ using RSSFeedReader.Views;
 using System;
 using System.Globalization;
 using System.Text;
-using System.Threading;
 using System.Windows.Threading;
 using System.Windows.Markup;
 
@@ -15,12 +14,6 @@ namespace RSSFeedReader
     {
         protected override void OnStartup(StartupEventArgs e)
         {
-            CultureInfo ci = null;
-            if (ci != null)
-            {
-                Thread.CurrentThread.CurrentCulture = ci;
-                Thread.CurrentThread.CurrentUICulture = ci;
-            }
             // Must run before any element is created and only once per type; otherwise WPF formats
             // bound dates and numbers as en-US.
             FrameworkElement.LanguageProperty.OverrideMetadata(
@@ -47,7 +40,7 @@ namespace RSSFeedReader
             }
         }
 
-        private void App_UnhandleException(object sender, DispatcherUnhandledExceptionEventArgs e)
+        private void App_UnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
         {
             StringBuilder builder = new StringBuilder();
             builder.AppendLine("An error occured message: ");

@@ -169,13 +169,13 @@ namespace RSSFeedReader.Models
             
             //Make sure the directory exists
             Directory.CreateDirectory(AppDataSaveLocation);
-            var x = new XmlSerializer(typeof(ChannelDataSource));
+            var serializer = new XmlSerializer(typeof(ChannelDataSource));
 
             // FileMode.Create truncates any previous file. FileShare.None keeps other readers out
             // while writing.
             using (Stream fs = new FileStream(Path.Combine(AppDataSaveLocation, DataFileName),
                        FileMode.Create, FileAccess.Write, FileShare.None))
-                x.Serialize(fs, this);
+                serializer.Serialize(fs, this);
         }
 
         /// <summary>
@@ -187,8 +187,8 @@ namespace RSSFeedReader.Models
         {
             // SingleOrDefault throws if two channels share a url, so each url is expected at most
             // once. The == match is ordinal and case-sensitive.
-            var x = _channels.SingleOrDefault(channel => channel.Url == url);
-            return x != null;
+            var channel = _channels.SingleOrDefault(c => c.Url == url);
+            return channel != null;
         }
 
         /// <summary>
@@ -196,13 +196,11 @@ namespace RSSFeedReader.Models
         /// </summary>
         internal Boolean IsValidUrl(string url)
         {
-            string uriToValidate = url;
-
             Uri uriResult = null;
             // Only the form is checked; no request is made, and relative strings fail. A loopback
             // URI, such as a local file path, passes only when its LocalPath names an existing
             // file.
-            if (Uri.TryCreate(uriToValidate, UriKind.Absolute, out uriResult))
+            if (Uri.TryCreate(url, UriKind.Absolute, out uriResult))
             {
                 if (uriResult.IsLoopback && !File.Exists(uriResult.LocalPath))
                 {
@@ -241,7 +239,7 @@ namespace RSSFeedReader.Models
         internal void SyncChannel(string url)
         {
             var c = FindChannelByUrl(url);
-            SyncChannelAsynch(c);
+            SyncChannelAsync(c);
         }
 
         /// <summary>
@@ -251,7 +249,7 @@ namespace RSSFeedReader.Models
         {
             // One BackgroundWorker per channel, all started at once. Each completion raises
             // ChannelSynchronised separately.
-            _channels.ForEach((x) => SyncChannelAsynch(x));
+            _channels.ForEach((x) => SyncChannelAsync(x));
         }
 
         #endregion
@@ -267,11 +265,11 @@ namespace RSSFeedReader.Models
             // becomes null, which GetInstance relies on.
             try
             {
-                var x = new XmlSerializer(typeof(ChannelDataSource));
+                var serializer = new XmlSerializer(typeof(ChannelDataSource));
                 using (Stream fs = new FileStream(Path.Combine(AppDataSaveLocation, DataFileName),
                     FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
-                    ChannelDataSource ds = (ChannelDataSource)x.Deserialize(fs);
+                    ChannelDataSource ds = (ChannelDataSource)serializer.Deserialize(fs);
                     fs.Close();
                     return ds;
                 }
@@ -334,8 +332,8 @@ namespace RSSFeedReader.Models
             // FirstOrDefault and ToList. A missing title, description or link therefore surfaces
             // as the unhandled-exception FeedLoadException.
             XElement feedXML = null;
-            IEnumerable<Channel> q = null;
-            IEnumerable<Post> q1 = null;
+            IEnumerable<Channel> channels = null;
+            IEnumerable<Post> posts = null;
             Channel channel = null;
             try
             {
@@ -348,7 +346,7 @@ namespace RSSFeedReader.Models
 
                 // Only the first channel element is used. The url that was requested is passed in
                 // alongside the feed's own link.
-                q = from x in feedXML.Descendants("channel")
+                channels = from x in feedXML.Descendants("channel")
                     select new Channel(x.Element("title").Value,
                         x.Element("description").Value,
                         x.Element("link").Value,
@@ -358,7 +356,7 @@ namespace RSSFeedReader.Models
 
                 // Descendants searches the whole document, so items under every channel element
                 // are collected.
-                q1 = from item in feedXML.Descendants("item")
+                posts = from item in feedXML.Descendants("item")
                      select new Post(item.Element("title").Value,
                                         StripHtml(item.Element("description").Value),
                                         item.Element("link").Value,
@@ -371,8 +369,8 @@ namespace RSSFeedReader.Models
 
                 // A document without a channel element gives null here, and the next line then
                 // throws inside the try.
-                channel = q.FirstOrDefault();
-                channel.Posts = q1.ToList();
+                channel = channels.FirstOrDefault();
+                channel.Posts = posts.ToList();
             }
             catch (XmlException ex)
             {
@@ -396,12 +394,12 @@ namespace RSSFeedReader.Models
             // The image is optional: null is returned when image or its url child is missing.
             if (item == null) throw new ArgumentNullException("item");
 
-            var x = item.Element("image");
-            if (x != null)
+            var image = item.Element("image");
+            if (image != null)
             {
-                var y = x.Element("url");
-                if (y != null)
-                    return y.Value;
+                var url = image.Element("url");
+                if (url != null)
+                    return url.Value;
             }
 
             return null;
@@ -457,12 +455,12 @@ namespace RSSFeedReader.Models
         /// Same download as LoadPostsAsync. It differs only in raising ChannelSynchronised instead
         /// of ChannelLoaded.
         /// </summary>
-        private void SyncChannelAsynch(Channel channelToSynch)
+        private void SyncChannelAsync(Channel channelToSync)
         {
             var bw = new BackgroundWorker();
             bw.DoWork += new DoWorkEventHandler(SyncChannelsWorkerDoWork);
             bw.RunWorkerCompleted += new RunWorkerCompletedEventHandler(SyncChannelsWorkerRunWorkerCompleted);
-            bw.RunWorkerAsync(channelToSynch);
+            bw.RunWorkerAsync(channelToSync);
         }
 
         private void SyncChannelsWorkerDoWork(object sender, DoWorkEventArgs e)
@@ -505,7 +503,7 @@ namespace RSSFeedReader.Models
         {
             // Runs on a worker thread. The whole Posts list is replaced, so items gone from the
             // feed disappear.
-            IEnumerable<Post> q = null;
+            IEnumerable<Post> posts = null;
             XElement feedXML = null;
             try
             {
@@ -514,7 +512,7 @@ namespace RSSFeedReader.Models
                     feedXML = XElement.Load(reader);
                 feedXML = StripNameSpaces(feedXML);
 
-                q = from item in feedXML.Descendants("item")
+                posts = from item in feedXML.Descendants("item")
                     select new Post(item.Element("title").Value,
                                     StripHtml(item.Element("description").Value),
                                     item.Element("link").Value,
@@ -523,7 +521,7 @@ namespace RSSFeedReader.Models
                         IsRead = IsPostUrlRead(item.Element("link").Value)
                     };
 
-                channel.Posts = q.ToList();
+                channel.Posts = posts.ToList();
             }
             catch (XmlException ex)
             {
@@ -543,8 +541,7 @@ namespace RSSFeedReader.Models
         private bool IsPostUrlRead(string url)
         {
             // Linear, ordinal search on the exact link string, once per downloaded post.
-            return ReadPosts.Contains(url
-                );
+            return ReadPosts.Contains(url);
         }
 
         /// <summary>
@@ -556,13 +553,13 @@ namespace RSSFeedReader.Models
 
             // Prefers pubDate, then date (dc:date after prefix removal). The raw text is returned
             // unparsed, or empty when neither element exists.
-            var x = item.Element("pubDate");
-            if (x == null)
+            var date = item.Element("pubDate");
+            if (date == null)
             {
-                x = item.Element("date");
+                date = item.Element("date");
 
             }
-            return x == null ? string.Empty : x.Value;
+            return date == null ? string.Empty : date.Value;
         }
 
         /// <summary>
@@ -579,8 +576,7 @@ namespace RSSFeedReader.Models
             xmlString = xmlString.Replace("â€“", "");
             xmlString = xmlString.Replace("â€¦", "");
             // Reparsing yields a new tree; the prefix declarations remain as unused attributes.
-            var xe = XElement.Parse(xmlString);
-            return xe;
+            return XElement.Parse(xmlString);
         }
 
         /// <summary>
@@ -590,17 +586,17 @@ namespace RSSFeedReader.Models
         private List<Channel> LoadDefaultChannels()
         {
             // Built-in subscriptions used on first run and when the saved file cannot be read.
-            var cl = new List<Channel>();
+            var channels = new List<Channel>();
 
-            var c = new Channel("Paul Thurrott's SuperSite for Windows", "Paul Thurrott's SuperSite for Windows provides continuous updates about these future Windows platform products and related technologies, while offering reviews and technology showcases, all designed to give you the information you need to decide which upcoming Windows version is for you.", "http://www.winsupersite.com/supersite.xml", "http://www.winsupersite.com/images/menu/sslogo_2007.gif", "http://www.winsupersite.com/supersite.xml");
-            var c1 = new Channel("The Code Project Latest Articles", "Latest Articles from The Code Project", "http://www.codeproject.com", "http://www.codeproject.com/images/codeproject100x30.gif", "http://www.codeproject.com/webservices/articlerss.aspx?cat=3");
-            var c2 = new Channel("TrustedReviews Site-wide Feed", "The UKs Premier Source for Technology News and Reviews", "http://www.trustedreviews.com/", "http://www.trustedreviews.com/images/global/TRLogo.gif", "http://feeds2.feedburner.com/TRV");
+            var winSuperSite = new Channel("Paul Thurrott's SuperSite for Windows", "Paul Thurrott's SuperSite for Windows provides continuous updates about these future Windows platform products and related technologies, while offering reviews and technology showcases, all designed to give you the information you need to decide which upcoming Windows version is for you.", "http://www.winsupersite.com/supersite.xml", "http://www.winsupersite.com/images/menu/sslogo_2007.gif", "http://www.winsupersite.com/supersite.xml");
+            var codeProject = new Channel("The Code Project Latest Articles", "Latest Articles from The Code Project", "http://www.codeproject.com", "http://www.codeproject.com/images/codeproject100x30.gif", "http://www.codeproject.com/webservices/articlerss.aspx?cat=3");
+            var trustedReviews = new Channel("TrustedReviews Site-wide Feed", "The UKs Premier Source for Technology News and Reviews", "http://www.trustedreviews.com/", "http://www.trustedreviews.com/images/global/TRLogo.gif", "http://feeds2.feedburner.com/TRV");
 
-            cl.Add(c);
-            cl.Add(c1);
-            cl.Add(c2);
+            channels.Add(winSuperSite);
+            channels.Add(codeProject);
+            channels.Add(trustedReviews);
 
-            return cl;
+            return channels;
 
 
         }
@@ -618,22 +614,22 @@ namespace RSSFeedReader.Models
 
                 // Entities are decoded before tag removal. For example, &lt;p&gt; becomes <p> and
                 // is then stripped.
-                var t = HttpUtility.HtmlDecode(html);
+                var decoded = HttpUtility.HtmlDecode(html);
 
                 // Removes everything from < to the next >. A < with no closing > is left in place.
-                var x = new StringBuilder(Regex.Replace(t, "<[^>]*>", string.Empty));
+                var text = new StringBuilder(Regex.Replace(decoded, "<[^>]*>", string.Empty));
                 // Each Replace is a single pass: four spaces become two, three become two. Tabs
                 // and newlines are turned into spaces afterwards, so "a\n\nb" ends as "a  b".
-                x.Replace("  ", " ");
-                x.Replace("\t", " ");
-                x.Replace("\n", " ");
+                text.Replace("  ", " ");
+                text.Replace("\t", " ");
+                text.Replace("\n", " ");
                 // Keeps the first 500 characters and appends "...", so the result is at most 503
                 // characters.
-                if (x.ToString().Length > 500)
-                    x = new StringBuilder(x.ToString().Substring(0, 500) + "...");
+                if (text.ToString().Length > 500)
+                    text = new StringBuilder(text.ToString().Substring(0, 500) + "...");
                                
 
-                return x.ToString();
+                return text.ToString();
             }
             catch (Exception ex)
             {

@@ -18,7 +18,6 @@ namespace RSSFeedReader.Models
         {
             var urls = new List<string>();
             XElement importDoc = null;
-            IEnumerable<XElement> q = null;
 
             try
             {
@@ -27,14 +26,12 @@ namespace RSSFeedReader.Models
                 // Root names must match exactly, including case. Any other root is rejected.
                 if (importDoc.Name.ToString().Equals("Feeds"))
                 {
-                    var q2 = importDoc.Elements("Channels").Elements("ChannelFeed").Elements("ChannelUri").Select(item => item.Value);
-                    urls = q2.ToList();
+                    urls = importDoc.Elements("Channels").Elements("ChannelFeed").Elements("ChannelUri").Select(item => item.Value).ToList();
                 }
                 else if(importDoc.Name.ToString().Equals("UserFeeds"))
                 {
                     // Descendants, so Feed elements at any depth are taken.
-                    q = importDoc.Descendants("Feed").ToList();
-                    foreach (var item in q)
+                    foreach (var item in importDoc.Descendants("Feed").ToList())
                     {
                         urls.Add(item.Value);
                     }

@@ -23,7 +23,7 @@ namespace RSSFeedReader.ViewModels {
         private DelegateCommand _newCommand;
         private DelegateCommand _openInBrowserCommand;
         private DelegateCommand _syncChannelCommand;
-        private DelegateCommand _synchAllChannelsCommand;
+        private DelegateCommand _syncAllChannelsCommand;
         private DelegateCommand _importFeedsCommand;
         private DelegateCommand _exportCommand;
         private DelegateCommand _deleteChannelCommand;
@@ -131,17 +131,17 @@ namespace RSSFeedReader.ViewModels {
         {
             get
             {
-                if (_synchAllChannelsCommand == null) 
-                    _synchAllChannelsCommand = 
-                        new DelegateCommand(DoSyncSyncAllChannelsCommand, CanDoSyncAllChannelsCommand);
-                return _synchAllChannelsCommand;
+                if (_syncAllChannelsCommand == null) 
+                    _syncAllChannelsCommand = 
+                        new DelegateCommand(DoSyncAllChannelsCommand, CanDoSyncAllChannelsCommand);
+                return _syncAllChannelsCommand;
             }
         }
         private bool CanDoSyncAllChannelsCommand()
         {
             return HasChannels();
         }
-        private void DoSyncSyncAllChannelsCommand()
+        private void DoSyncAllChannelsCommand()
         {
             ChannelDataSource.Instance.SyncAllChannels();
         }
@@ -338,8 +338,6 @@ namespace RSSFeedReader.ViewModels {
         }
         private void OnChannelSynched(object sender, ChannelLoadedEventArgs e)
         {
-            ObservableCollection<PostViewModel> posts = 
-                new ObservableCollection<PostViewModel>();
             ChannelViewModel channelViewModelSynched =
                 FindChannelViewModelByUrl(e.NewChannel.Url);
             if (channelViewModelSynched == null)
@@ -359,8 +357,7 @@ namespace RSSFeedReader.ViewModels {
         }
         private void OnChannelViewModelPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            string currentChannelPropertyName = "IsSelected";
-            if (e.PropertyName == currentChannelPropertyName) {
+            if (e.PropertyName == "IsSelected") {
                 OnPropertyChanged("CurrentChannel");
                 if (CurrentChannel != null)
                     _mainView.Title = string.Format(Strings.MainView_Title_CurrentChannel, CurrentChannel.Title);

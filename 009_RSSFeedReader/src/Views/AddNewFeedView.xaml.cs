@@ -1,10 +1,4 @@
-using RSSFeedReader.Controls;
 using System.Windows;
-using System.Windows.Automation;
-using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
-using System.Windows.Ink;
-using System.Windows.Media.Animation;
 
 namespace RSSFeedReader.Views {
     /// <summary>
