@@ -46,7 +46,7 @@ namespace GARMEREX.RSSFeedReader
 
             if (_handleFeeds.Channels.Count > 0)
             {
-                ReloadLoadFeeds(_handleFeeds.Channels);                
+                ReloadFeeds(_handleFeeds.Channels);                
             }
         }
 
@@ -61,7 +61,7 @@ namespace GARMEREX.RSSFeedReader
                 _handleFeeds.DownLoadFeed(RSSFeed.ConvertToUri(feedChannel));
         }
 
-        private void ReloadLoadFeeds(
+        private void ReloadFeeds(
                 ChannelFeedCollection channelFeedCollection)
         {
             foreach (ChannelFeed channel in channelFeedCollection)
@@ -73,11 +73,11 @@ namespace GARMEREX.RSSFeedReader
         /// <summary>
         /// Récupère le ChannelFeed actif
         /// </summary>
-        private ChannelFeed GetChannelFeedSelected(ChannelFeed channelFeedToRetieve)
+        private ChannelFeed GetChannelFeedSelected(ChannelFeed channelFeedToRetrieve)
         {
             // Returns the tree's own entry matching the given channel. The channel must be present
             // in Feeds.Items.
-            return Feeds.Items.GetItemAt(Feeds.Items.IndexOf(channelFeedToRetieve)) as ChannelFeed;
+            return Feeds.Items.GetItemAt(Feeds.Items.IndexOf(channelFeedToRetrieve)) as ChannelFeed;
         }
         #endregion
 
@@ -156,7 +156,7 @@ namespace GARMEREX.RSSFeedReader
         private void CopyItemFeedLink(object sender, System.Windows.RoutedEventArgs e)
         {
             MenuItem mi = sender as MenuItem;
-            System.Windows.Clipboard.SetText((mi.Tag as ItemFeed).Link.ToString());
+            System.Windows.Clipboard.SetText((mi.Tag as ItemFeed).Link);
         }
 
         /// <summary>
@@ -168,7 +168,7 @@ namespace GARMEREX.RSSFeedReader
             Uri website;
             // Only absolute http or https links are handed to Process.Start. Any other scheme, or
             // a link that fails to parse, does nothing.
-            if (Uri.TryCreate((mi.Tag as ChannelFeed).ChannelLink.ToString(), UriKind.Absolute, out website)
+            if (Uri.TryCreate((mi.Tag as ChannelFeed).ChannelLink, UriKind.Absolute, out website)
                 && (website.Scheme == Uri.UriSchemeHttp || website.Scheme == Uri.UriSchemeHttps))
             {
                 Process.Start(new ProcessStartInfo(website.AbsoluteUri) { UseShellExecute = true });
@@ -185,12 +185,12 @@ namespace GARMEREX.RSSFeedReader
             StartReloadChannelFeedItems(channelFeedSelected);
         }
 
-        private void StartReloadChannelFeedItems(ChannelFeed channelToreload)
+        private void StartReloadChannelFeedItems(ChannelFeed channelToReload)
         {            
             // The placeholder goes at index 0 so it shows first while the download runs. ItemFeeds
             // must be non-null.
-            channelToreload.ItemFeeds.Insert(0, new ItemFeed(Properties.Resources.ReloadingFeeds, null, null));
-            _handleFeeds.DownLoadChannelItemFeeds(channelToreload);
+            channelToReload.ItemFeeds.Insert(0, new ItemFeed(Properties.Resources.ReloadingFeeds, null, null));
+            _handleFeeds.DownLoadChannelItemFeeds(channelToReload);
         }
 
         /// <summary>
@@ -201,7 +201,7 @@ namespace GARMEREX.RSSFeedReader
             MenuItem mi = sender as MenuItem;
             ChannelFeed channelFeedSelected = GetChannelFeedSelected(mi.Tag as ChannelFeed);
 
-            if (System.Windows.Forms.MessageBox.Show(string.Format(string.Format(Properties.Resources.ConfirmDelete, channelFeedSelected.ChannelTitle)),
+            if (System.Windows.Forms.MessageBox.Show(string.Format(Properties.Resources.ConfirmDelete, channelFeedSelected.ChannelTitle),
                                     Title, System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Question) == System.Windows.Forms.DialogResult.Yes)
             {
                 // Removes the channel from the model collection, which is what gets saved on
@@ -239,7 +239,7 @@ namespace GARMEREX.RSSFeedReader
             System.Windows.Forms.OpenFileDialog importDialog = new System.Windows.Forms.OpenFileDialog();
             importDialog.Filter = Properties.Resources.XmlFiles + "|" + Properties.Resources.XmlExtension;
             importDialog.Title = Properties.Resources.ImportSettingsDialogTitle;
-            if ((importDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK))
+            if (importDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 try
                 {
@@ -277,7 +277,7 @@ namespace GARMEREX.RSSFeedReader
             exportDialog.Filter = Properties.Resources.XmlFiles + "|" + Properties.Resources.XmlExtension;
             exportDialog.Title = Properties.Resources.ExportSettingsDialogTitle;
             exportDialog.FileName = Properties.Resources.ExportSettingsDefaultFileName;
-            if ((exportDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK))
+            if (exportDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 try
                 {

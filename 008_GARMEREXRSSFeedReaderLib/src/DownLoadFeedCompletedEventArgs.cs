@@ -1,5 +1,4 @@
 using System;
-using GARMEREX.RSSFeedReaderLib;
 
 namespace GARMEREX.RSSFeedReaderLib
 {
@@ -13,7 +12,7 @@ namespace GARMEREX.RSSFeedReaderLib
 		/// check Error before reading it.
 		/// </summary>
 		private ChannelFeedCollection channelData;
-		private Exception exc;
+		private Exception error;
 
 		/// <summary>
 		/// Event args for DownLoad completed event
@@ -47,8 +46,8 @@ namespace GARMEREX.RSSFeedReaderLib
 		{
 			// Read-only to handlers because the setter is private; only the constructor assigns
 			// it.
-			get { return this.exc; }
-			private set { this.exc = value; }
+			get { return this.error; }
+			private set { this.error = value; }
 		}
 	}
 }
